@@ -40,10 +40,10 @@ public class ChaosArmorTests
     public void AwakeAddsTheEffectsTheItemsTheirForgeRecipesAndTheTokens()
     {
         var haze = Effect("HazeEffect");
-        Assert.Equal(("Hazy Nostalgia", MessageHud.MessageType.Center, 1.05f, 0.95f, 0.95f),
+        Assert.Equal(("Hazy Nostalgia", MessageHud.MessageType.Center, 1.05f, -0.05f, -0.05f),
             (haze.m_name, haze.m_startMessageType, haze.m_staminaRegenMultiplier, haze.m_jumpStaminaUseModifier, haze.m_runStaminaDrainModifier));
         Assert.Equal(("Uncanny Familiarity", 1.1f), (Effect("EchoEffect").m_name, Effect("EchoEffect").m_healthRegenMultiplier));
-        Assert.Equal(("Burdenless Weight", 32f), (Effect("WeightlessEffect").m_name, Effect("WeightlessEffect").m_addMaxCarryWeight));
+        Assert.Equal(("Burdenless Weight", 32f, 0.17f), (Effect("WeightlessEffect").m_name, Effect("WeightlessEffect").m_addMaxCarryWeight, Effect("WeightlessEffect").m_speedModifier));
 
         Assert.Equal("Uncanny plate harness / HazeEffect", Item("ChaosPlateArmorBody"));
         Assert.Equal("Uncanny plate leggings / WeightlessEffect", Item("ChaosPlateLegs"));

@@ -182,11 +182,12 @@ namespace ChaosArmor
             customStatusEffect.m_tooltip = "0.5 Stamina Regen, -0.5 Jump and Run Stamina Use";
             customStatusEffect.m_startMessage = "The eight-spoked star clasped over the breastplate evokes a hazy, blood-addled nostalgia";
             customStatusEffect.m_startMessageType = MessageHud.MessageType.Center;
-            // Multipliers are relative to the base rate: 1.05 regenerates stamina 5% faster, and
-            // 0.95 cuts costs by 5%, so a jump costing 10 stamina costs 9.5.
+            // The regen multiplier is relative to the base rate, so 1.05 regenerates stamina 5%
+            // faster; the use modifiers are fractions added to the cost, so -0.05 cuts costs by 5%
+            // and a jump costing 10 stamina costs 9.5.
             customStatusEffect.m_staminaRegenMultiplier = 1.05f;
-            customStatusEffect.m_jumpStaminaUseModifier = 0.95f;
-            customStatusEffect.m_runStaminaDrainModifier = 0.95f;
+            customStatusEffect.m_jumpStaminaUseModifier = -0.05f;
+            customStatusEffect.m_runStaminaDrainModifier = -0.05f;
 
             // Create the status effect using fixReference as true
             this.SE_Chest = new CustomStatusEffect(customStatusEffect, fixReference: true);
@@ -230,8 +231,8 @@ namespace ChaosArmor
             customStatusEffect.m_tooltip = "Negates weight and speed penalties of Uncanny Plate armor set";
             customStatusEffect.m_startMessage = "The weight of scarred armor plate eases off your shoulders";
             customStatusEffect.m_startMessageType = MessageHud.MessageType.Center;
-            float speedBonus = 1.17f;
-            customStatusEffect.ModifySpeed(ref speedBonus);
+            // A fraction added to the wearer's speed, so it moves 17% faster while the leggings are worn.
+            customStatusEffect.m_speedModifier = 0.17f;
             // Adds a flat amount to the wearer's carry limit while the leggings are worn, so a
             // limit of 300 becomes 332.
             customStatusEffect.m_addMaxCarryWeight = 32f;

@@ -12,6 +12,7 @@ namespace Lead
     /// Plugin entry point; BepInEx calls Awake once when the plugin loads, so all items, names and
     /// recipes are registered here a single time.
     /// </summary>
+    [BepInPlugin("WellaNix.ChaosArmor", "ChaosArmor", "1.0.0")]
     public class Main : BaseUnityPlugin
     {
         private void Awake()

@@ -39,8 +39,6 @@ public class SE_Stats : StatusEffect
     public float m_runStaminaDrainModifier;
     public float m_addMaxCarryWeight;
     public float m_speedModifier;
-
-    public void ModifySpeed(ref float speed) => speed *= 1f + m_speedModifier;
 }
 
 public class MessageHud : MonoBehaviour
