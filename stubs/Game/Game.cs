@@ -121,19 +121,13 @@ public class VisEquipment : MonoBehaviour
 {
     public SkinnedMeshRenderer m_bodyModel;
     public List<GameObject> m_chestItemInstances;
-    public List<GameObject> m_legItemInstances;
     private int m_currentChestItemHash;
-    private int m_currentLegItemHash;
 
-    public void SetChestEquipped(int hash) => SetArmorEquipped(ref m_currentChestItemHash, ref m_chestItemInstances, hash);
-
-    public void SetLegEquipped(int hash) => SetArmorEquipped(ref m_currentLegItemHash, ref m_legItemInstances, hash);
-
-    private void SetArmorEquipped(ref int currentHash, ref List<GameObject> instances, int hash)
+    public void SetChestEquipped(int hash)
     {
-        if (currentHash == hash) return;
-        currentHash = hash;
-        instances = hash == 0 ? null : AttachArmor(hash);
+        if (m_currentChestItemHash == hash) return;
+        m_currentChestItemHash = hash;
+        m_chestItemInstances = hash == 0 ? null : AttachArmor(hash);
     }
 
     /// <summary>
