@@ -43,7 +43,8 @@ public class ChaosArmorTests
         Assert.Equal(("Hazy Nostalgia", MessageHud.MessageType.Center, 1.05f, -0.05f, -0.05f),
             (haze.m_name, haze.m_startMessageType, haze.m_staminaRegenMultiplier, haze.m_jumpStaminaUseModifier, haze.m_runStaminaDrainModifier));
         Assert.Equal(("Uncanny Familiarity", 1.1f), (Effect("EchoEffect").m_name, Effect("EchoEffect").m_healthRegenMultiplier));
-        Assert.Equal(("Burdenless Weight", 32f, 0.17f), (Effect("WeightlessEffect").m_name, Effect("WeightlessEffect").m_addMaxCarryWeight, Effect("WeightlessEffect").m_speedModifier));
+        var weightless = Effect("WeightlessEffect");
+        Assert.Equal(("Burdenless Weight", 32f, 0.17f), (weightless.m_name, weightless.m_addMaxCarryWeight, weightless.m_speedModifier));
 
         Assert.Equal("Uncanny plate harness / HazeEffect", Item("ChaosPlateArmorBody"));
         Assert.Equal("Uncanny plate leggings / WeightlessEffect", Item("ChaosPlateLegs"));
