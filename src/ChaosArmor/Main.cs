@@ -49,14 +49,14 @@ namespace ChaosArmor
 
 
 
-            // The effects are built first because AddChest, Addlegs and AddHelmet dereference
+            // The effects are built first because AddChest, AddLegs and AddHelmet dereference
             // SE_Chest, SE_Legs and SE_Head, which would still be null if the order were swapped.
             StatusEffectChest();
             StatusEffectHelmet();
             StatusEffectLegs();
 
             AddChest();
-            Addlegs();
+            AddLegs();
             AddHelmet();
             AddSpookyLore();
             // Called once, after all three items have been registered.
@@ -93,7 +93,7 @@ namespace ChaosArmor
             ItemManager.Instance.AddItem(customItemChestArmor);
         }
 
-        private void Addlegs()
+        private void AddLegs()
         {
             GameObject asset_LegArmor = assetBundle.LoadAsset<GameObject>("ChaosPlateLegs");
             // Crafting needs the base amounts; upgrades use AmountPerLevel, so the YmirRemains
