@@ -16,10 +16,11 @@ using Jotunn.Utils;
 using UnityEngine;
 
 namespace Lead
-{    /// <summary>
-     ///     Main BepInEx plugin class that registers custom items, recipes, 
-     ///     and spooky lore strings into Valheim using Jötunn.
-     /// </summary>
+{
+    /// <summary>
+    ///     Main BepInEx plugin class that registers custom items, recipes, 
+    ///     and spooky lore strings into Valheim using Jötunn.
+    /// </summary>
     [BepInPlugin(ModGuid, ModName, ModVer)] // Define BepInEx mod ID, name, and version
     [BepInDependency(Jotunn.Main.ModGuid)]   // Require Jötunn framework dependency
     [BepInDependency("GoldenJude_BlacksmithTools")]
@@ -70,20 +71,20 @@ namespace Lead
             // Wrap our prefabs in Jotunn's CustomItem class. 
             // The 'fixReferences = true' flag automatically tells Jotunn to fix 
             // any shaders, particles, or VFX that might have broken in the bundle.
-            CustomItem ci = new CustomItem(bodyPrefab, true);
+            CustomItem bodyItem = new CustomItem(bodyPrefab, true);
             // All three pieces pass the same true flag, so a new piece added here should pass true
             // as well to be handled the same way.
-            CustomItem ci2 = new CustomItem(helmPrefab, true);
-            CustomItem ci3 = new CustomItem(legsPrefab, true);
+            CustomItem helmItem = new CustomItem(helmPrefab, true);
+            CustomItem legsItem = new CustomItem(legsPrefab, true);
 
             // Register the items with Jotunn's ItemManager. 
             // This is done during Awake() to ensure the game recognizes them on startup.
-            ItemManager.Instance.AddItem(ci);
+            ItemManager.Instance.AddItem(bodyItem);
             // Items are added before any recipe is built; the recipes refer to them only by the
             // Item strings in AddRecipes, so the prefab names in the bundle must equal those
             // strings.
-            ItemManager.Instance.AddItem(ci2);
-            ItemManager.Instance.AddItem(ci3);
+            ItemManager.Instance.AddItem(helmItem);
+            ItemManager.Instance.AddItem(legsItem);
 
             // =================================================================
             // ADD LOCALIZATION TOKENS
@@ -101,11 +102,13 @@ namespace Lead
             // Applies the bone reorder patch whenever equipment changes,
             // which resolves mesh rendering issues for skinned armor.
             BoneReorder.ApplyOnEquipmentChanged();
-        }        /// <summary>
-                 ///     Configures custom crafting recipes for Chaos Armor and registers them with the game.
-                 ///     In this configuration, the Ashlands Blacksmith Parts are NOT required inside the recipe, 
-                 ///     so you can craft the lore armor directly at the forge with standard Flametal.
-                 /// </summary>
+        }
+
+        /// <summary>
+        ///     Configures custom crafting recipes for Chaos Armor and registers them with the game.
+        ///     In this configuration, the Ashlands Blacksmith Parts are NOT required inside the recipe, 
+        ///     so you can craft the lore armor directly at the forge with standard Flametal.
+        /// </summary>
         private void AddRecipes()
         {
             // -----------------------------------------------------------------
@@ -168,9 +171,11 @@ namespace Lead
             ItemManager.Instance.AddRecipe(bodyRec);
             ItemManager.Instance.AddRecipe(legsRec);
             ItemManager.Instance.AddRecipe(helmRec);
-        }        /// <summary>
-                 ///     Sets up gritty, profound descriptions and names for the spooky plate armor gear.
-                 /// </summary>
+        }
+
+        /// <summary>
+        ///     Sets up gritty, profound descriptions and names for the spooky plate armor gear.
+        /// </summary>
         private void AddSpookyLore()
         {
             // --- Spooky Plate Body ---
