@@ -19,21 +19,21 @@ namespace Lead
         {
             // Bundle path is relative to the plugin folder; the asset paths below must match the
             // names stored inside this bundle.
-            AssetBundle embeddedResourceBundle = AssetUtils.LoadAssetBundle("ChaosArmor/chaosarmor");
+            AssetBundle bundle = AssetUtils.LoadAssetBundle("ChaosArmor/chaosarmor");
 
-            GameObject prefabone = embeddedResourceBundle.LoadAsset<GameObject>("Assets/ChaosPlateArmorBody.prefab");
-            GameObject prefabtwo = embeddedResourceBundle.LoadAsset<GameObject>("Assets/ChaosPlateHelm.prefab");
-            GameObject prefabthree = embeddedResourceBundle.LoadAsset<GameObject>("Assets/ChaosPlateLegs.prefab");
+            GameObject bodyPrefab = bundle.LoadAsset<GameObject>("Assets/ChaosPlateArmorBody.prefab");
+            GameObject helmPrefab = bundle.LoadAsset<GameObject>("Assets/ChaosPlateHelm.prefab");
+            GameObject legsPrefab = bundle.LoadAsset<GameObject>("Assets/ChaosPlateLegs.prefab");
 
             // The true flag marks each prefab as fixing its own references; the prefab names must
             // match the Item strings used in the recipes.
-            CustomItem armorone = new(prefabone, true);
-            CustomItem armortwo = new(prefabtwo, true);
-            CustomItem armorthree = new(prefabthree, true);
+            CustomItem bodyItem = new(bodyPrefab, true);
+            CustomItem helmItem = new(helmPrefab, true);
+            CustomItem legsItem = new(legsPrefab, true);
 
-            ItemManager.Instance.AddItem(armorone);
-            ItemManager.Instance.AddItem(armortwo);
-            ItemManager.Instance.AddItem(armorthree);
+            ItemManager.Instance.AddItem(bodyItem);
+            ItemManager.Instance.AddItem(helmItem);
+            ItemManager.Instance.AddItem(legsItem);
 
             // Tokens are added before the recipes that name them, so the recipe names resolve to
             // display text.
@@ -52,12 +52,12 @@ namespace Lead
         /// </summary>
         private void AddRecipes()
         {
-            RecipeConfig recipeConfigone = new();
-            recipeConfigone.Item = "ChaosPlateArmorBody";
-            recipeConfigone.CraftingStation = "forge";
-            recipeConfigone.RepairStation = "forge";
-            recipeConfigone.Name = "$item_armor_pchaosbodytwo";
-            RequirementConfig[] require1 = new RequirementConfig[]
+            RecipeConfig bodyRecipeConfig = new();
+            bodyRecipeConfig.Item = "ChaosPlateArmorBody";
+            bodyRecipeConfig.CraftingStation = "forge";
+            bodyRecipeConfig.RepairStation = "forge";
+            bodyRecipeConfig.Name = "$item_armor_pchaosbodytwo";
+            bodyRecipeConfig.Requirements = new RequirementConfig[]
             {
                 new RequirementConfig()
                 {
@@ -68,14 +68,13 @@ namespace Lead
                     AmountPerLevel = 2
                 }
             };
-            recipeConfigone.Requirements = require1;
 
-            RecipeConfig recipeConfigtwo = new();
-            recipeConfigtwo.Item = "ChaosPlateLegs";
-            recipeConfigtwo.CraftingStation = "forge";
-            recipeConfigtwo.RepairStation = "forge";
-            recipeConfigtwo.Name = "$item_legs_pchaoslegs";
-            RequirementConfig[] require2 = new RequirementConfig[]
+            RecipeConfig legsRecipeConfig = new();
+            legsRecipeConfig.Item = "ChaosPlateLegs";
+            legsRecipeConfig.CraftingStation = "forge";
+            legsRecipeConfig.RepairStation = "forge";
+            legsRecipeConfig.Name = "$item_legs_pchaoslegs";
+            legsRecipeConfig.Requirements = new RequirementConfig[]
             {
                 new RequirementConfig()
                 {
@@ -84,14 +83,13 @@ namespace Lead
                     AmountPerLevel = 2
                 }
             };
-            recipeConfigtwo.Requirements = require2;
 
-            RecipeConfig recipeConfigthree = new();
-            recipeConfigthree.Item = "ChaosPlateHelm";
-            recipeConfigthree.CraftingStation = "forge";
-            recipeConfigthree.RepairStation = "forge";
-            recipeConfigthree.Name = "$item_helmet_pchaosplate";
-            RequirementConfig[] require3 = new RequirementConfig[]
+            RecipeConfig helmRecipeConfig = new();
+            helmRecipeConfig.Item = "ChaosPlateHelm";
+            helmRecipeConfig.CraftingStation = "forge";
+            helmRecipeConfig.RepairStation = "forge";
+            helmRecipeConfig.Name = "$item_helmet_pchaosplate";
+            helmRecipeConfig.Requirements = new RequirementConfig[]
             {
                 new RequirementConfig()
                 {
@@ -102,15 +100,14 @@ namespace Lead
                     AmountPerLevel = 2
                 }
             };
-            recipeConfigthree.Requirements = require3;
 
-            CustomRecipe recipeone = new CustomRecipe(recipeConfigone);
-            CustomRecipe recipetwo = new CustomRecipe(recipeConfigtwo);
-            CustomRecipe recipethree = new CustomRecipe(recipeConfigthree);
+            CustomRecipe bodyRecipe = new CustomRecipe(bodyRecipeConfig);
+            CustomRecipe legsRecipe = new CustomRecipe(legsRecipeConfig);
+            CustomRecipe helmRecipe = new CustomRecipe(helmRecipeConfig);
 
-            ItemManager.Instance.AddRecipe(recipeone);
-            ItemManager.Instance.AddRecipe(recipetwo);
-            ItemManager.Instance.AddRecipe(recipethree);
+            ItemManager.Instance.AddRecipe(bodyRecipe);
+            ItemManager.Instance.AddRecipe(legsRecipe);
+            ItemManager.Instance.AddRecipe(helmRecipe);
         }
 
         private void AddSpookyLore()
